@@ -59,20 +59,23 @@ namespace VisionlineEncoder
             switch (command)
             {
                 case "A":
-                    Replies.Clear();
-                    Replies.Enqueue("RC4;");
-                    Replies.Enqueue(IssueCard(fields));
+                    Pend(IssueCard(fields));
                     return null;
                 case "B":
-                    Replies.Clear();
-                    Replies.Enqueue("RC4;");
-                    Replies.Enqueue(_card == null ? "RC41;ETNo card in the encoder;" : "RC0;" + _card);
+                    Pend(_card == null ? "RC41;ETNo card in the encoder;" : "RC0;" + _card);
                     return null;
                 case "C":
                     return Replies.Count > 0 ? Replies.Dequeue() : "RC0;";
                 default:
                     return null;
             }
+        }
+
+        private static void Pend(string result)
+        {
+            Replies.Clear();
+            Replies.Enqueue("RC4;");
+            Replies.Enqueue(result);
         }
 
         private static string IssueCard(Dictionary<string, string> fields)
