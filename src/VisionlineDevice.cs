@@ -45,7 +45,7 @@ namespace Torvitro.HMS.KeyLock.Visionline
                 var command = PmsPlusCommand.WriteCard(DeviceSettings.Encoder, DeviceSettings.TerminalAddress, userName, cardInfo, mode);
                 var result = client.SendCommandAndReceiveStatus(command);
                 // Only result code 0 counts as success; a missing code is also treated as failure.
-                if (result.GetDecimalParameter(PmsPlusPreamble.ResultCode) != 0)
+                if (result.GetDecimalParameter(PmsPlusPreamble.ResultCode) != (int) PmsPlusResultCode.Success)
                     throw new VisionlineDeviceException(this, result);
                 // Serial number requested by the "?" field in the write command.
                 cardInfo.CardId = result.GetAsciiParameter(PmsPlusPreamble.SerialNumber);
