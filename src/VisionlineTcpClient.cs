@@ -61,7 +61,7 @@ namespace Torvitro.HMS.KeyLock.Visionline
                 if (result.GetDecimalParameter(PmsPlusPreamble.ResultCode) != (int) PmsPlusResultCode.Processing)
                     return result;
 
-                Thread.Sleep((int) _waitProcessingTime.TotalMilliseconds);
+                Thread.Sleep(_waitProcessingTime);
                 statusLoopCount++;
             } while (statusLoopCount <= _maxWaitCycleCount);
 
@@ -89,7 +89,7 @@ namespace Torvitro.HMS.KeyLock.Visionline
             }
 
             var datagram = list.ToArray();
-            var text = Encoding.GetString(datagram).TrimStart(new char[] {});
+            var text = Encoding.GetString(datagram).TrimStart();
             LogData("String received", text);
             var result = PmsPlusCommand.Parse(text.Trim());
             LogData("Data received", result.Body);
